@@ -1,0 +1,127 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// One test a job. EasyA2 is cleared by Down, Right, Right, Right, Up, Left, Left, Left.
+/// </summary>
+public class JobTests : SceneTest
+{
+    [Theory]
+    [InlineData("EasyA", 1, "", 6)]
+    [InlineData("EasyB", 3, "28", 8)]
+    [InlineData("ManiaB", 25, "150", 16)]
+    public void LoadsTheStageWithItsNumberAndFadesIn(string difficulty, int level, string number, int tiles)
+    {
+        MainGameScene scene = Load(difficulty, level);
+
+        Assert.Equal(number, scene.stageLevelText.text);
+        Assert.Equal(tiles, Standing(scene));
+        Assert.Equal("Start", scene.PlayerBlock().blockType);
+        Assert.False(scene.fadePanel.activeSelf);
+        Assert.Equal(0f, scene.fadePanel.GetComponent<Image>().color.a);
+    }
+
+    [Fact]
+    public void SwipesClearTheStage()
+    {
+        MainGameScene scene = Load("EasyA", 2);
+
+        Swipe("DRRRULLL");
+
+        Assert.True(scene.clearScreen.activeSelf);
+        Assert.Equal("Clear", PlayerPrefs.GetString("Clear_EasyA2", ""));
+    }
+
+    [Fact]
+    public void TutorialStepsThenFreePlayClearTheStage()
+    {
+        MainGameScene scene = Load("EasyA", 1);
+
+        Swipe("DDLUUR");
+
+        Assert.True(scene.clearScreen.activeSelf);
+        Assert.Equal("Clear", PlayerPrefs.GetString("Clear_EasyA1", ""));
+    }
+
+    [Fact]
+    public void ArrowButtonsMoveOneTile()
+    {
+        MainGameScene scene = Load("EasyA", 2);
+
+        string[] tiles = new[] { "down", "right", "right", "up", "left" }.Select(b =>
+        {
+            scene.Press(b);
+            return PlayerTile(scene);
+        }).ToArray();
+
+        Assert.Equal(new[] { "BlockB_1_1", "BlockA_2_1", "BlockB_3_1", "BlockB_3_2", "BlockA_2_2" }, tiles);
+    }
+
+    [Fact]
+    public void ResetLoadsTheStageAgainWithoutAnimationKeepingTheHint()
+    {
+        MainGameScene scene = Load("EasyA", 2);
+        scene.Press("hint");
+        Swipe("DR");
+
+        scene.Press("reset");
+        Engine.Frame();
+        Engine.Frame();
+
+        scene = MainGameScene.Current;
+        Assert.True(scene.stage.StageSetupComplete());
+        Assert.Equal(8, Standing(scene));
+        Assert.Equal("BlockS_1_2", PlayerTile(scene));
+        Assert.Equal(8, scene.Blocks().Count(b => MainGameScene.ShownHint(b) != null));
+        Assert.False(scene.fadePanel.activeSelf);
+    }
+
+    [Fact]
+    public void NextFadesOutToTheNextLevel()
+    {
+        MainGameScene scene = Load("EasyB", 3);
+
+        scene.Press("next");
+        Assert.True(scene.fadePanel.activeSelf);
+        MainGameScene.Run(1f);
+
+        Assert.NotSame(scene, MainGameScene.Current);
+        Assert.Equal("29", MainGameScene.Current.stageLevelText.text);
+    }
+
+    [Fact]
+    public void HomeFadesOutToTheGroupsStageSelect()
+    {
+        MainGameScene scene = Load("HardA", 7);
+
+        scene.Press("home");
+
+        Assert.False(MainGameScene.Run(1f));
+        Assert.Equal("HardAStageSelect", Engine.missingScene);
+    }
+
+    [Fact]
+    public void SoundButtonMutesSavesAndAppliesOnTheNextScene()
+    {
+        MainGameScene scene = Load("EasyA", 2);
+
+        scene.Press("sound");
+        Assert.True(scene.music.mute);
+        Assert.Equal("silence", scene.soundButtonImage.sprite.name);
+        Assert.Equal(0, PlayerPrefs.GetInt("Sound", 1));
+
+        scene.Press("reset");
+        MainGameScene.Run(1f);
+        scene = MainGameScene.Current;
+        Assert.True(scene.music.mute);
+        Assert.Equal("silence", scene.soundButtonImage.sprite.name);
+
+        // Only the first press, made while sound was on, plays the button sound.
+        scene.Press("sound");
+        Assert.Equal(1, Count("sound: button sound"));
+        Assert.False(scene.music.mute);
+        Assert.Equal("sound", scene.soundButtonImage.sprite.name);
+    }
+}
