@@ -627,6 +627,10 @@ public class GameManager : MonoBehaviour
 
     public void ShowFailedText()
     {
+        // The text is shown at full alpha, then fades out over 1 second after a 1.5-second delay.
+        rewardFailedText.gameObject.SetActive(true);
+        iTween.ValueTo(gameObject, iTween.Hash("from", 1f, "to", 0f, "time", 1f, "delay", 1.5f, "onupdate", "RewardFailedText_Alpha",
+            "oncomplete", "RewardFailedText_ActiveFalse"));
     }
 
     private void RewardFailedText_Alpha(float alpha)

@@ -60,6 +60,29 @@ public class JobTests : SceneTest
     }
 
     [Fact]
+    public void HintShowsEveryHintNumberOnceOrTheFailedText()
+    {
+        MainGameScene scene = Load("EasyA", 2);
+        scene.Press("hint");
+        scene.Press("hint");
+
+        Assert.Equal(8, scene.Blocks().Count(b => MainGameScene.ShownHint(b) != null));
+        Assert.Equal("hint used", scene.hintButtonImage.sprite.name);
+        Assert.Equal(1, Count("ad: rewarded ad shown"));
+
+        scene = Load("EasyA", 2, noRewardedAd: true);
+        scene.Press("hint");
+        MainGameScene.Run(2f);
+        Assert.True(scene.rewardFailedText.gameObject.activeSelf);
+        Assert.InRange(scene.rewardFailedText.color.a, 0.1f, 0.9f);
+        MainGameScene.Run(1f);
+
+        Assert.False(scene.rewardFailedText.gameObject.activeSelf);
+        Assert.Equal(1f, scene.rewardFailedText.color.a);
+        Assert.Equal(0, scene.Blocks().Count(b => MainGameScene.ShownHint(b) != null));
+    }
+
+    [Fact]
     public void ResetLoadsTheStageAgainWithoutAnimationKeepingTheHint()
     {
         MainGameScene scene = Load("EasyA", 2);
