@@ -66,7 +66,7 @@ public class JobTests : SceneTest
         scene.Press("hint");
         scene.Press("hint");
 
-        Assert.Equal(8, scene.Blocks().Count(b => MainGameScene.ShownHint(b) != null));
+        Assert.Equal(8, HintsShown(scene));
         Assert.Equal("hint used", scene.hintButtonImage.sprite.name);
         Assert.Equal(1, Count("ad: rewarded ad shown"));
 
@@ -79,7 +79,7 @@ public class JobTests : SceneTest
 
         Assert.False(scene.rewardFailedText.gameObject.activeSelf);
         Assert.Equal(1f, scene.rewardFailedText.color.a);
-        Assert.Equal(0, scene.Blocks().Count(b => MainGameScene.ShownHint(b) != null));
+        Assert.Equal(0, HintsShown(scene));
     }
 
     [Fact]
@@ -97,7 +97,7 @@ public class JobTests : SceneTest
         Assert.True(scene.stage.StageSetupComplete());
         Assert.Equal(8, Standing(scene));
         Assert.Equal("BlockS_1_2", PlayerTile(scene));
-        Assert.Equal(8, scene.Blocks().Count(b => MainGameScene.ShownHint(b) != null));
+        Assert.Equal(8, HintsShown(scene));
         Assert.False(scene.fadePanel.activeSelf);
     }
 

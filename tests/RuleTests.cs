@@ -35,15 +35,15 @@ public class RuleTests : SceneTest
         Swipe("DRU");
 
         Assert.Equal("BlockA_2_2", PlayerTile(scene));
-        Assert.True(GameObjectBlock(scene, "BlockA_2_1").active);
-        Assert.False(GameObjectBlock(scene, "BlockB_1_1").active);
+        Assert.True(Tile(scene, "BlockA_2_1").active);
+        Assert.False(Tile(scene, "BlockB_1_1").active);
     }
 
     [Fact]
     public void StartTileIsSeeThroughUntilItIsTheLastOtherTile()
     {
         MainGameScene scene = Load("EasyA", 2);
-        Block start = GameObjectBlock(scene, "BlockS_1_2");
+        Block start = Tile(scene, "BlockS_1_2");
 
         Swipe("DU");
         Assert.False(start.active);
@@ -102,10 +102,5 @@ public class RuleTests : SceneTest
 
         Assert.Equal(1, Count("ad: interstitial shown"));
         Assert.Equal("31", MainGameScene.Current.stageLevelText.text);
-    }
-
-    private static Block GameObjectBlock(MainGameScene scene, string name)
-    {
-        return System.Linq.Enumerable.Single(scene.Blocks(), b => b.gameObject.name == name);
     }
 }

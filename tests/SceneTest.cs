@@ -49,6 +49,16 @@ public abstract class SceneTest
         return scene.Blocks().Count(b => b.active);
     }
 
+    protected static int HintsShown(MainGameScene scene)
+    {
+        return scene.Blocks().Count(b => MainGameScene.ShownHint(b) != null);
+    }
+
+    protected static Block Tile(MainGameScene scene, string name)
+    {
+        return scene.Blocks().Single(b => b.gameObject.name == name);
+    }
+
     protected int Count(string line)
     {
         return output.ToString().Split('\n').Count(l => l.Trim() == line);
