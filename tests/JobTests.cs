@@ -23,26 +23,20 @@ public class JobTests : SceneTest
         Assert.Equal(0f, scene.fadePanel.GetComponent<Image>().color.a);
     }
 
-    [Fact]
-    public void SwipesClearTheStage()
+    /// <summary>
+    /// Free play on EasyA2; on EasyA1 the tutorial's steps Down, Down, Left, then free moves.
+    /// </summary>
+    [Theory]
+    [InlineData(2, "DRRRULLL")]
+    [InlineData(1, "DDLUUR")]
+    public void SwipesClearTheStage(int level, string moves)
     {
-        MainGameScene scene = Load("EasyA", 2);
+        MainGameScene scene = Load("EasyA", level);
 
-        Swipe("DRRRULLL");
+        Swipe(moves);
 
         Assert.True(scene.clearScreen.activeSelf);
-        Assert.Equal("Clear", PlayerPrefs.GetString("Clear_EasyA2", ""));
-    }
-
-    [Fact]
-    public void TutorialStepsThenFreePlayClearTheStage()
-    {
-        MainGameScene scene = Load("EasyA", 1);
-
-        Swipe("DDLUUR");
-
-        Assert.True(scene.clearScreen.activeSelf);
-        Assert.Equal("Clear", PlayerPrefs.GetString("Clear_EasyA1", ""));
+        Assert.Equal("Clear", PlayerPrefs.GetString("Clear_EasyA" + level, ""));
     }
 
     [Fact]
