@@ -119,7 +119,7 @@ public class StageManager : MonoBehaviour
                         break;
                     case "c":
                         tempBlock.Add(Instantiate(block_c, defaultPos + plusPos, Quaternion.identity, ParentTransform));
-                        tempBlock[tempBlock.Count() - 1].name = "BlockB_" + j + "_" + i;
+                        tempBlock[tempBlock.Count() - 1].name = "BlockC_" + j + "_" + i;
                         break;
                     case "S":
                         tempBlock.Add(Instantiate(block_S, defaultPos + plusPos, Quaternion.identity, ParentTransform));
@@ -287,6 +287,12 @@ public class StageManager : MonoBehaviour
                 movePos_x = PlayerPos_x;
                 movePos_y = PlayerPos_y - 1;
                 break;
+        }
+
+        // A move off the grid is ignored.
+        if (movePos_y < 0 || movePos_y >= blocks.Count || movePos_x < 0 || movePos_x >= blocks[movePos_y].Count)
+        {
+            return;
         }
 
         GameObject previousBlock = blocks[PlayerPos_y][PlayerPos_x];

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -25,6 +27,16 @@ public class RuleTests : SceneTest
         Swipe("DRL");
         Assert.Equal("BlockA_2_1", PlayerTile(scene));
         Assert.Equal(6, Standing(scene));
+
+        // A stage with no empty border: a move off the grid is ignored.
+        string edge = Path.Combine(AppContext.BaseDirectory, "Resources", "StageData", "EdgeStage");
+        Directory.CreateDirectory(edge);
+        File.WriteAllText(Path.Combine(edge, "Edge1.txt"), "2\n1\nS,a,\n1\n1,0,\n");
+        scene = Load("Edge", 1);
+        scene.Press("left");
+        Swipe("UDR");
+        Assert.Equal("BlockA_1_0", PlayerTile(scene));
+        Assert.DoesNotContain("Exception", output.ToString());
     }
 
     [Fact]
