@@ -22,7 +22,7 @@ public class Block : MonoBehaviour
 
     private bool animationEnd = true;
 
-    public void SetHintNunber(int hintNum)
+    public void SetHintNumber(int hintNum)
     {
         hintText.text = hintNum.ToString();
         hintText.gameObject.SetActive(false);

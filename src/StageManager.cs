@@ -160,7 +160,7 @@ public class StageManager : MonoBehaviour
                 {
                     if (hintData[i * stage_W + j] == count.ToString())
                     {
-                        blocks[i][j].GetComponent<Block>().SetHintNunber(count);
+                        blocks[i][j].GetComponent<Block>().SetHintNumber(count);
                         Hintblocks.Add(blocks[i][j]);
                     }
                 }
@@ -265,11 +265,11 @@ public class StageManager : MonoBehaviour
     }
 
     //プレイヤーが移動したときの処理
-    public void PlayerMove(string acttionType)
+    public void PlayerMove(string actionType)
     {
         // Up and Down change the row index (y); Right and Left change the column (x).
         int movePos_x = 0, movePos_y = 0;
-        switch (acttionType)
+        switch (actionType)
         {
             case "Right":
                 movePos_x = PlayerPos_x + 1;
