@@ -130,7 +130,7 @@ public class GameManager : MonoBehaviour
         else if (fromAction == "Reset")
         {
             Stage.LoadStage("StageData/" + stageDifficulty + "Stage/" +
-                stageDifficulty + stageLevel.ToString(), false);
+                stageDifficulty + stageLevel, false);
 
             hint = PlayerPrefs.GetInt("Hint", 0);
             if (hint == 1)
@@ -333,12 +333,12 @@ public class GameManager : MonoBehaviour
             // The timer restarts on press. It is advanced after the release check, so the frame of
             // the press is not counted twice.
             timer = 0;
-            touchStartPos = new Vector3(Input.mousePosition.x, Input.mousePosition.y, Input.mousePosition.z);
+            touchStartPos = Input.mousePosition;
         }
         //左クリックが離れたら
         else if (Input.GetKeyUp(KeyCode.Mouse0))
         {
-            touchEndPos = new Vector3(Input.mousePosition.x, Input.mousePosition.y, Input.mousePosition.z);
+            touchEndPos = Input.mousePosition;
             float length = (new Vector2(touchEndPos.x, touchEndPos.y)
                 - new Vector2(touchStartPos.x, touchStartPos.y)).magnitude;//フリックの距離
             if (length >= flickMagnitude && timer <= flickTime)
@@ -635,18 +635,18 @@ public class GameManager : MonoBehaviour
 
     private void RewardFailedText_Alpha(float alpha)
     {
-        float currentColorR = rewardFailedText.GetComponent<Text>().color.r;
-        float currentColorG = rewardFailedText.GetComponent<Text>().color.g;
-        float currentColorB = rewardFailedText.GetComponent<Text>().color.b;
-        rewardFailedText.GetComponent<Text>().color = new Color(currentColorR, currentColorG, currentColorB, alpha);
+        float currentColorR = rewardFailedText.color.r;
+        float currentColorG = rewardFailedText.color.g;
+        float currentColorB = rewardFailedText.color.b;
+        rewardFailedText.color = new Color(currentColorR, currentColorG, currentColorB, alpha);
     }
 
     private void RewardFailedText_ActiveFalse()
     {
         rewardFailedText.gameObject.SetActive(false);
-        float currentColorR = rewardFailedText.GetComponent<Text>().color.r;
-        float currentColorG = rewardFailedText.GetComponent<Text>().color.g;
-        float currentColorB = rewardFailedText.GetComponent<Text>().color.b;
-        rewardFailedText.GetComponent<Text>().color = new Color(currentColorR, currentColorG, currentColorB, 1f);
+        float currentColorR = rewardFailedText.color.r;
+        float currentColorG = rewardFailedText.color.g;
+        float currentColorB = rewardFailedText.color.b;
+        rewardFailedText.color = new Color(currentColorR, currentColorG, currentColorB, 1f);
     }
 }

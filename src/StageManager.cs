@@ -73,8 +73,7 @@ public class StageManager : MonoBehaviour
             hintDataLine += line;
         }
 
-        string[] delimiter2 = { ",", " ", "\r", "\n", "\r\n" };
-        hintData = hintDataLine.Split(delimiter2, StringSplitOptions.RemoveEmptyEntries);
+        hintData = hintDataLine.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
     }
 
     private void InstantiateBlocks()
@@ -202,14 +201,14 @@ public class StageManager : MonoBehaviour
         this.transform.Rotate(new Vector3(0f, 0f, 135f));
 
         //大きさ
-        float stageMax = Mathf.Max((float)stage_W, (float)stage_H) * 1.12f; //sample3の時で6.09180 。近似値1.12で作った
+        float stageMax = Mathf.Max(stage_W, stage_H) * 1.12f; //sample3の時で6.09180 。近似値1.12で作った
         this.transform.localScale = new Vector3(5 / stageMax, 5 / stageMax, 5 / stageMax);
 
         //場所
         float x = this.transform.position.x;
         float y = this.transform.position.y;
         // Larger stages are moved further toward the camera, by -0.18 per tile of the longer side.
-        float z = 1f + -0.18f * Mathf.Max((float)stage_H, (float)stage_W);
+        float z = 1f + -0.18f * Mathf.Max(stage_H, stage_W);
         this.transform.position = new Vector3(x, y, z);
     }
 
